@@ -1,0 +1,7 @@
+public enum EBillingResult
+{
+    NONE,
+    SUCCESS,
+    CANCELLED,
+    FAILED
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Digger
+{
+	public class WatercoolVisual : GearVisual
+	{
+	}
+}
