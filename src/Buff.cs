@@ -25,7 +25,7 @@ namespace Digger
 				GearSlot slot = gears[i];
 				if(!slot.Occupy)
 					continue;
-				if(slot.Gear._type == EGearType.Default)
+				if(slot.Gear._type == EGearType.Driller)
 				{
 					lst.Add(EBuff.Driller);
 				}

@@ -27,7 +27,8 @@ namespace Digger
         Rocket,
         Watercool,
         Diamond,
-        Count
+        Count,
+        NONE = 0x0fffffff
     }
 
     public enum EFXType

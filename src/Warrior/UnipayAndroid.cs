@@ -61,5 +61,31 @@ namespace Warrior
                 klass.CallStatic ("viewMoreGames", curActivity);
             }));
         }
+
+        /// <summary>
+        /// Asked directly rather than on the UI thread, because the caller needs the answer now.
+        /// </summary>
+        public bool HasMoreGames ()
+        {
+            return klass.CallStatic<bool> ("hasMoreGames");
+        }
+
+        public bool HasExitUI ()
+        {
+            return klass.CallStatic<bool> ("hasExitUI");
+        }
+
+        /// <summary>
+        /// Like DoBilling, the player's choice in the exit dialog comes back later as a Unity
+        /// message to the named object and method.
+        /// </summary>
+        public void ExitWithUI (string gameObject, string runtimeScriptMethod)
+        {
+            AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject curActivity = jc.GetStatic<AndroidJavaObject> ("currentActivity");
+            curActivity.Call ("runOnUiThread", new AndroidJavaRunnable (() => {
+                klass.CallStatic ("exitWithUI", curActivity, gameObject, runtimeScriptMethod);
+            }));
+        }
     }
 }
