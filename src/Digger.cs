@@ -416,8 +416,10 @@ public class Digger : MonoBehaviour
 				}
 				else if (ground._type == EGroundType.Buff) 
 				{
-					// A new buff replaces _buff without uninstalling the previous one, so its
-					// effects stay in place.
+					if (_buff != null) 
+					{
+						Uninstall (_buff);
+					}
 					_buff = Buff.GenerateRandomBuff (_gearSlots);
 					InstallBuff (_buff);
 				}
@@ -467,6 +469,10 @@ public class Digger : MonoBehaviour
 						} 
 						else if (rayCastResult.ground._type == EGroundType.Buff) 
 						{
+							if (_buff != null) 
+							{
+								Uninstall (_buff);
+							}
 							_buff = Buff.GenerateRandomBuff (_gearSlots);
 							InstallBuff (_buff);
 						}

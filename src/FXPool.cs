@@ -108,12 +108,11 @@ namespace Digger
         }
 
         /// <summary>
-        /// An effect that finishes here is removed from this list during the loop, so the next
-        /// effect shifts into its slot and skips its update for this frame.
+        /// Walks the list backwards, since an effect that finishes here removes itself from it.
         /// </summary>
         public void UpdateFX()
         {
-            for(int i=0;i<_activedFX.Count;i++)
+            for(int i=_activedFX.Count-1;i>=0;i--)
             {
                 FX f = _activedFX[i];
                 f.UpdateFX();

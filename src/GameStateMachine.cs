@@ -429,6 +429,11 @@ namespace Digger
             UIController.Instance.ShowReviveMenu(Game.Instance.GetRevivePriceGold(_reviveCount), Game.Instance.GetRevivePriceDiamond(_reviveCount), _reviveCount < 2, _reviveCount < _videoFreeReviveMax);
         }
 
+        private void State_WaitForReviveUpdate()
+        {
+            UIController.Instance.UpdateReviveMenu();
+        }
+
         private void State_WaitForReviveEnd()
         {
             UIController.Instance.HideReviveMenu();
