@@ -189,10 +189,9 @@ namespace Digger
         private void SwitchToNextGift()
         {
             int currentIndex = (int)m_giftType;
-            // Any index of 0 or more gives 1 or more here, so the button is hidden after a single
-            // purchase.
+            // The button is hidden once the chain of gifts runs out.
             int nextIndex = ++currentIndex;
-            if (nextIndex >= 1)
+            if (nextIndex >= (int)GiftType.Count)
             {
                 m_giftType = GiftType.Invalid;
                 gameObject.SetActive(false);

@@ -312,13 +312,11 @@ namespace Digger
                     float randomRank = (1f - currentPercent) * currentPercent / 10f;
                     randomRank = UnityEngine.Random.Range(randomRank * (1f - m_rankChangeRange), randomRank * (1f + m_rankChangeRange));
                     // CeilToInt turns any positive fraction into a whole 1, so dropRank counts
-                    // whole units while currentPercent is a fraction.
+                    // whole percentage points.
                     dropRank += Mathf.CeilToInt(randomRank);
                 }
 
-                // Because dropRank is at least 1 per day and currentPercent is at most 1, the
-                // result is clamped to 0 after any drop.
-                finalRank = Mathf.Max(0, Mathf.CeilToInt((currentPercent - dropRank) * 100));
+                finalRank = Mathf.Max(0, Mathf.RoundToInt(currentPercent * 100) - dropRank);
 
                 return true;
             }

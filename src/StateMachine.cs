@@ -62,9 +62,7 @@ namespace Digger
         protected void InitStates()
         {
             Type type = GetType();
-            // The lookup is by the name "CompleteProject.State"; if that name does not resolve to
-            // the State type used in this class, no field matches and no actions get bound.
-            Type stateType = Type.GetType("CompleteProject.State");
+            Type stateType = Type.GetType("Digger.State");
             // FlattenHierarchy only affects static members, so private handlers declared on a base
             // class are not found by this instance lookup.
             MethodInfo[] methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);

@@ -367,7 +367,7 @@ namespace Digger
 								  isLocked, isUnlocked, isInSet,
 					 			  prices[i].amount, prices[i].resourceType,
 					 			  Game.Instance.GetLayserAttribute(i),
-								  Game.Instance.GetHeatPerSecRocket(i),
+								  Game.Instance.GetHeatPerSecLayser(i),
 								  0f);
 				 
 				// Rows are shared by all four categories, so the old handlers must be dropped
