@@ -142,6 +142,7 @@ namespace Digger
             UIController.Instance._pauseEvent.AddListener(this.OnPause);
             UIController.Instance._continueEvent.AddListener(this.OnContinue);
             UIController.Instance._onUpgraded.AddListener(this.OnUpgraded);
+            UIController.Instance.SetFreeDiamandButtonListener(this.PlayFreeDiamandVideo);
             UIController.Instance._onSuperMode.AddListener(() =>
             {
                 if (!_digger.Dead())
@@ -296,7 +297,6 @@ namespace Digger
         {
             UpdateFreeDimandDay();
             UpdateFreeDiamandButtons();
-            UIController.Instance.SetFreeDiamandButtonListener(PlayFreeDiamandVideo);
             UIController.Instance.ShowStart();
             UIController.Instance.SetDistance(0);
             UIController.Instance.UpdateLavaRadar(0);
