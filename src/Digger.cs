@@ -1124,13 +1124,15 @@ public class Digger : MonoBehaviour
 
 	/// <summary>
 	/// Restores what InstallBuff changed. Diamond and super-mode effects are instant and have
-	/// nothing to undo.
+	/// nothing to undo; only the super-mode icon that Buff.OnUpdate showed is hidden.
 	/// </summary>
 	private void Uninstall(Buff buff)
 	{
 		switch (buff._type) 
 		{
 		case EBuff.SuperMode:
+			UIController.Instance.SetBuff (buff._type, 0, buff._inverse);
+			return;
 		case EBuff.Diamond:
 			return;
 		case EBuff.Driller:

@@ -593,7 +593,9 @@ namespace Digger
 
         private void OnReplay()
         {
+            _reviveCount = 0;
             Reset();
+            Audio.Instance.PlayBGMInGame();
             this.SwitchState(this.dig);
         }
 
@@ -622,6 +624,7 @@ namespace Digger
         private void Reset()
         {
             _goldFactorLevelPosition = Vector3.zero;
+            _levelUp = false;
             _digger.Reset();
             _underground.Reset();
             _cameraSync.Reset();
