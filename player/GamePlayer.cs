@@ -15,10 +15,11 @@ namespace Digger.Player
     {
         public readonly SceneBuilder Scene;
 
-        /// <summary>Resets the engine, builds and activates the scene, runs a few frames to the title.</summary>
-        public GamePlayer(string saveFolder)
+        /// <summary>Resets the engine, builds and activates the scene, runs a few frames to the title; a seed fixes the random draws.</summary>
+        public GamePlayer(string saveFolder, int? seed = null)
         {
             EngineHost.Reset();
+            if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
             Localization.Locales.Clear();
             Localization.OnLocaleChanged.RemoveAllListeners();
             Application.persistentDataPath = saveFolder;

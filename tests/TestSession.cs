@@ -21,16 +21,14 @@ namespace DiggerTests
         /// <summary>A player on a fresh save folder, with the random draws fixed.</summary>
         public static GamePlayer Start(string folder = null)
         {
-            var player = new GamePlayer(folder ?? NewFolder());
-            UnityEngine.Random.InitState(7);
-            return player;
+            return new GamePlayer(folder ?? NewFolder(), 1);
         }
 
         /// <summary>A player on a second launch, so the first-launch tutorial and daily panel are out of the way.</summary>
         public static GamePlayer StartAgain()
         {
             string folder = NewFolder();
-            var first = new GamePlayer(folder);
+            var first = new GamePlayer(folder, 1);
             first.Run("tap buttonImage_day1");
             return Start(folder);
         }
