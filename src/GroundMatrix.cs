@@ -234,7 +234,7 @@ namespace Digger
                     if (i != inside && temp.Generated && Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) &&
                         !Mathf.Approximately(temp.GetRootRigid()._x, rigid._x))
                     {
-                        result = temp.RayCast(position, direction, distance);
+                        result = temp.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
                         return result;
                     }
                 }
@@ -247,7 +247,7 @@ namespace Digger
                     if (i != inside && temp.Generated && !Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) && 
                         Mathf.Approximately(temp.GetRootRigid()._x, rigid._x))
                     {
-                        result = temp.RayCast(position, direction, distance);
+                        result = temp.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
                         return result;
                     }
                 }

@@ -42,6 +42,30 @@ namespace DiggerTests
         }
 
         [Fact]
+        public void RayGoesOnIntoTheNextGridFromWhereItLeftTheFirst()
+        {
+            var player = TestSession.StartAgain();
+            player.Tap("startToPlay");
+            player.Wait(15);
+            var underground = Object.FindObjectOfType<Underground>();
+            var down = new Vector3(0, -1, 0);
+            foreach (var cell in new[] { new Vector3(5, -19.5f, 0), new Vector3(6, -19.5f, 0) })
+            {
+                var block = underground.RayCast(cell, down, 0).ground;
+                if (block != null) block.OnDamage(block._hp + 1);
+            }
+            var below = underground.RayCast(new Vector3(5, -20.5f, 0), down, 0).ground;
+            var along = underground.RayCast(new Vector3(6, -20.5f, 0), down, 0).ground;
+            Assert.NotNull(below);
+            Assert.NotNull(along);
+
+            var hit = underground.RayCast(new Vector3(5, -19.5f, 0), new Vector3(0.8f, -0.6f, 0), 3);
+            Assert.Same(along, hit.ground);
+            Assert.Equal(5 + 2f / 3, hit.position.x, 3);
+            Assert.Equal(-20f, hit.position.y, 3);
+        }
+
+        [Fact]
         public void PoolHandsBackAnIdlePieceBeforeMakingOne()
         {
             TestSession.StartAgain();

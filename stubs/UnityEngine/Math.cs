@@ -77,6 +77,8 @@ public struct Vector3
 
     public void Normalize() => this = normalized;
 
+    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+
     internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
