@@ -582,6 +582,7 @@ namespace Digger
             // The listener is added on every entry, so it must be removed on exit or the shop
             // would charge more than once.
             UIController.Instance.RemoveCurrencyShopCloseListener(OnCurrencyShopClosed);
+            UIController.Instance.SetSuperModePrice(Game.Instance.GetSuperModePrice(_superModeBootDuringCDCount));
         }
 
         private void OnBackToTitle()

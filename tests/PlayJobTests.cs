@@ -193,8 +193,8 @@ namespace DiggerTests
             Assert.True(digger.SuperMode());
             Assert.Equal(50, data._gold);
             WaitFor(p, "[superMode]\n");
-            p.Tap("superMode");
             Assert.Contains("superModePrice: 100", p.Screen());
+            p.Tap("superMode");
             Assert.Contains("[closeButton]", p.Screen());
             data.RechargeGold(60);
             p.Tap("closeButton");
