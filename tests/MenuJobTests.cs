@@ -319,6 +319,8 @@ namespace DiggerTests
                 Assert.Contains("title: Digger", s);
                 Assert.Contains("usedTipTxt: In use", s);
                 Assert.Equal("UNLOCALIZED (NO_SUCH_KEY)", Localization.GetText("NO_SUCH_KEY"));
+                CultureInfo.CurrentUICulture = new CultureInfo("zh-TW");
+                Assert.Contains("title: 挖掘機", TestSession.Start().Screen());
             }
             finally { CultureInfo.CurrentUICulture = culture; }
         }
