@@ -39,6 +39,7 @@ public class FPSCounter : MonoBehaviour
 		if( _timeleft <= 0.0 )
 		{
 			_fps = System.String.Format("FPS: {0:F1}", _accum/_frames);
+			UpdateSceneInfo();
 			_timeleft = _fpsMeasurePeriod;
 			_accum = 0.0f;
 			_frames = 0;
