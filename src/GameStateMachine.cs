@@ -537,12 +537,10 @@ namespace Digger
             }
             else
             {
-                // The count rises before payment, so a declined or failed purchase still raises
-                // the next price.
-                this._superModeBootDuringCDCount++;
                 bool isPay = Game.Instance.GameData.ConsumeGold(this._superModePrice);
                 if (isPay)
                 {
+                    this._superModeBootDuringCDCount++;
                     this._superModeBootOver = true;
                     this._digger.EnableSuperMode();
                     Game.Instance.Save();
@@ -561,6 +559,7 @@ namespace Digger
             bool isPay = Game.Instance.GameData.ConsumeGold(_superModePrice);
             if (isPay)
             {
+                this._superModeBootDuringCDCount++;
                 this._digger.EnableSuperMode();
                 Game.Instance.Save();
             }

@@ -195,6 +195,10 @@ namespace DiggerTests
             WaitFor(p, "[superMode]\n");
             Assert.Contains("superModePrice: 100", p.Screen());
             p.Tap("superMode");
+            p.Tap("closeButton");
+            Assert.False(digger.SuperMode());
+            Assert.Contains("superModePrice: 100", p.Screen());
+            p.Tap("superMode");
             Assert.Contains("[closeButton]", p.Screen());
             data.RechargeGold(60);
             p.Tap("closeButton");
