@@ -221,10 +221,10 @@ namespace Digger
 
         private static void UpdateFreeDimandDay()
         {
-            // Day index counted from a fixed epoch in local time; Convert.ToInt32 rounds TotalDays
-            // to the nearest whole number rather than truncating it.
+            // Day index counted in whole days from a fixed epoch in local time, so it moves at
+            // midnight.
             TimeSpan tseStart = DateTime.Now.Subtract(DateTime.Parse("2015-1-1"));
-            int currentDay = Convert.ToInt32(tseStart.TotalDays);
+            int currentDay = (int)Math.Floor(tseStart.TotalDays);
 
             // The stored day only moves forward, so a clock set back does not roll the day again.
             if (Game.Instance.GameData.GetFreeDiamandLastDay() < currentDay)

@@ -122,9 +122,8 @@ namespace Digger
         public void FirstLaunchInit()
         {
             TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse(m_startDate));
-            // Convert.ToInt32 rounds the fractional days to the nearest whole number, so counts
-            // can move forward half a day early.
-            int dayCount = Convert.ToInt32(ts.TotalDays);
+            // Whole days, so counts move forward at midnight.
+            int dayCount = (int)Math.Floor(ts.TotalDays);
             if (dayCount >= 0)
             {
                 for (int i = 0; i < m_leaderboards.Length; i++)
@@ -194,7 +193,7 @@ namespace Digger
                         Game.Instance.GameData.SetHighestScore(newScore);
 
                         TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse(m_startDate));
-                        int dayCount = Convert.ToInt32(ts.TotalDays);
+                        int dayCount = (int)Math.Floor(ts.TotalDays);
                         Game.Instance.GameData.SetLastLeaderboardCheckDay(dayCount);
                         Game.Instance.Save();
                         break;
@@ -259,7 +258,7 @@ namespace Digger
             }
 
             TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse(m_startDate));
-            int dayCount = Convert.ToInt32(ts.TotalDays);
+            int dayCount = (int)Math.Floor(ts.TotalDays);
             if (dayCount > 0)
             {
                 int lastDayCount = Game.Instance.GameData.GetLastLeaderboardCheckDay();

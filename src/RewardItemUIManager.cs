@@ -153,10 +153,9 @@ namespace Digger
 
         public void UpdateDailyRewardDate()
         {
-            // The day number counts days from a fixed local date; Convert.ToInt32 rounds, so a
-            // time after noon counts as the next day.
+            // The day number counts whole days from a fixed local date, so it moves at midnight.
             TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse("2015-1-1"));
-            Int32 total = Convert.ToInt32(ts.TotalDays);
+            Int32 total = (Int32)Math.Floor(ts.TotalDays);
             MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardLastDay(total);
 
             int index = MonoSingleton<Game>.Instance.GameData.GetDailyRewardDayIndex();
@@ -179,7 +178,7 @@ namespace Digger
 
             //current day
             TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse("2015-1-1"));
-            Int32 today = Convert.ToInt32(ts.TotalDays);
+            Int32 today = (Int32)Math.Floor(ts.TotalDays);
             Int32 lastCheckDay = MonoSingleton<Game>.Instance.GameData.GetDailyRewardLastDay();
             Int32 dayDelta = today - lastCheckDay;
             // Returns true only when the rounded day number has moved forward; a missed day (delta

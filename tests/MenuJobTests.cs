@@ -40,6 +40,25 @@ namespace DiggerTests
             p.Tap("backToTitle");
         }
 
+        /// <summary>Runs with the local clock in the afternoon: the time zone is set so that it is now 13:00 there.</summary>
+        static void InTheAfternoon(Action run)
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            int offset = 13 - DateTime.UtcNow.Hour;
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+                TimeZoneInfo.ClearCachedData();
+                Assert.True(DateTime.Now.Hour >= 12);
+                run();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Fact]
         public void Job09_UpgradeViewBuysWithGoldAndGemsAndUsesOwnedLevels()
         {
@@ -190,6 +209,12 @@ namespace DiggerTests
             p.Tap("buttonImage_day2");
             Assert.Contains("goldTxt: 400", p.Screen());
             Assert.Equal(2, Data.GetDailyRewardDayIndex());
+            InTheAfternoon(() =>
+            {
+                Data.ChangeDailyRewardLastDay((DateTime.Today - new DateTime(2015, 1, 1)).Days); // claimed this morning
+                Game.Instance.Save();
+                Assert.DoesNotContain("[buttonImage_day3]", TestSession.Start(folder).Screen());
+            });
 
             Data.ChangeDailyRewardLastDay(Data.GetDailyRewardLastDay() - 2);
             Game.Instance.Save();
