@@ -181,14 +181,14 @@ namespace Digger
             Int32 today = (Int32)Math.Floor(ts.TotalDays);
             Int32 lastCheckDay = MonoSingleton<Game>.Instance.GameData.GetDailyRewardLastDay();
             Int32 dayDelta = today - lastCheckDay;
-            // Returns true only when the rounded day number has moved forward; a missed day (delta
-            // greater than 1) restarts the streak at day 0.
+            // Returns true only when the day number has moved forward; a missed day (delta greater
+            // than 1) restarts the streak at day 0, as if its last claim was yesterday.
             if (dayDelta > 0)
             {
                 if (dayDelta > 1)
                 {
                     MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardDayIndex(0);
-                    MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardLastDay(today);
+                    MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardLastDay(today - 1);
                 }
                 return true;
             }
