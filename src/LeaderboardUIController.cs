@@ -310,9 +310,9 @@ namespace Digger
                 {
                     float randomRank = (1f - currentPercent) * currentPercent / 10f;
                     randomRank = UnityEngine.Random.Range(randomRank * (1f - m_rankChangeRange), randomRank * (1f + m_rankChangeRange));
-                    // CeilToInt turns any positive fraction into a whole 1, so dropRank counts
-                    // whole percentage points.
-                    dropRank += Mathf.CeilToInt(randomRank);
+                    // The fraction is scaled to percentage points and rounded up, so dropRank
+                    // counts whole points.
+                    dropRank += Mathf.CeilToInt(randomRank * 100);
                 }
 
                 finalRank = Mathf.Max(0, Mathf.RoundToInt(currentPercent * 100) - dropRank);

@@ -247,9 +247,10 @@ namespace DiggerTests
             Assert.Contains("rankText_Junior: You beat " + rank + "% of players", s);
             Assert.Contains("rankText_Master: " + (2000 - best) + "m more to reach Master", s);
 
+            Data.SetPlayerRankPercentage(50); // a day drops about 50% of 50% / 10, 2.5 points
             p.Background();
             Assert.Equal(3, LocalNotification.Pending.Count);
-            Assert.Equal("Your rank dropped 1 points. Come back and dig!", LocalNotification.Pending[1].message);
+            Assert.Equal("Your rank dropped 3 points. Come back and dig!", LocalNotification.Pending[1].message);
             p.Foreground();
             Assert.Empty(LocalNotification.Pending);
 
@@ -259,8 +260,8 @@ namespace DiggerTests
             p = TestSession.Start(folder);
             p.Tap("leaderboardButton");
             Assert.True(Data.GetLeaderboardTotalUser(0) >= juniors + 15);
-            Assert.Equal(rank - 3, Data.GetPlayerRankPercentage());
-            Assert.Contains("rankText_Junior: You beat " + (rank - 3) + "% of players", p.Screen());
+            Assert.Equal(50 - 9, Data.GetPlayerRankPercentage());
+            Assert.Contains("rankText_Junior: You beat 41% of players", p.Screen());
         }
 
         [Fact]
