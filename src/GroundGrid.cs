@@ -230,8 +230,10 @@ namespace Digger
 			Vector3 localPosition = _transform.WorldToLocal (worldPosition);
 			float left = localPosition.x - width / 2;
 			float top = localPosition.y + height / 2;
-			int w = (int)(width / _size);
-			int h = (int)(height / _size);
+			// One more than the cells the size fills, so the cells the area only touches at its
+			// edges are tried too.
+			int w = Mathf.CeilToInt(width / _size) + 1;
+			int h = Mathf.CeilToInt(height / _size) + 1;
 			for (int i = 0; i < w; ++i) 
 			{
 				for (int j = 0; j < h; ++j) 

@@ -348,7 +348,11 @@ namespace DiggerTests
             p.Wait(2);
             Assert.Contains("goldNumber: 0", p.Screen());
             p.Tap("closeCoinTutorial");
-            WaitFor(p, "levelupTutorialLabel", false);
+            Until(p, () =>
+            {
+                if (Shows(p, "[videoReviveBtn]")) p.Tap("videoReviveBtn"); // the coinless ground of the first steps may overheat the rig
+                return Shows(p, "levelupTutorialLabel");
+            }, false);
             p.Tap("slotButton#0");
             Assert.Contains("addgearTutorialLabel", p.Screen());
             p.Tap("gearListButton_Watercool");

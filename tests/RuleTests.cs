@@ -27,6 +27,9 @@ namespace DiggerTests
             var grounds = GroundsAround(digger, 12);
             var soil = grounds.First(g => g._type == EGroundType.Soil);
             Assert.Equal(Game.Instance.GetSoilHP(soil._rigid.GetWorldPosition()), soil._hp);
+            var cornerOfTheCell = soil._rigid.GetWorldPosition() + new Vector3(0.3f, 0.3f, 0);
+            Assert.Contains(soil._rigid, Object.FindObjectOfType<Underground>()
+                .GetRigidList(cornerOfTheCell, new Vector2(0.5f, 0.5f), new GameObject("probe").transform));
 
             var worn = grounds.Where(g => g._type == EGroundType.Soil).Skip(1).First();
             var renderer = worn.Visual.GetComponentInChildren<Renderer>(true);
