@@ -197,6 +197,11 @@ namespace Digger
         {
             GroundGrid.RaycastResult result = new GroundGrid.RaycastResult();
             int inside = FindInside(position);
+            if (inside < 0)
+            {
+                result.position = position;
+                return result;
+            }
             var grid = _gridtable[inside];
             result = grid.RayCast(position, direction, distance);
             if(result.ground != null || result.stats == GroundGrid.ERayCastStats.ReachedDistance)

@@ -66,6 +66,9 @@ namespace DiggerTests
             Assert.Same(along, hit.ground);
             Assert.Equal(5 + 2f / 3, hit.position.x, 3);
             Assert.Equal(-20f, hit.position.y, 3);
+
+            var aboveTheGround = new Vector3(5, 100, 0);
+            Assert.Null(underground.RayCast(aboveTheGround, down, 3).ground);
         }
 
         [Fact]
