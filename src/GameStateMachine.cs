@@ -172,7 +172,7 @@ namespace Digger
             SwitchState(start);
         }
 
-        private void OnDestory()
+        private void OnDestroy()
         {
             QuabeNoDelegator.Instance.Uninit();
         }

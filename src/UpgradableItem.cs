@@ -68,7 +68,7 @@ namespace Digger
             _viewDetailBtn.onClick.AddListener(CB_OnViewDetailClick);
         }
 
-        void OnDestory()
+        void OnDestroy()
         {
             _buyOrUseBtn.onClick.RemoveListener(CB_OnBuyOrUseClick);
             _viewDetailBtn.onClick.RemoveListener(CB_OnViewDetailClick);

@@ -76,7 +76,7 @@ namespace Digger
 			InitUpgradableItems();
 		}
 
-		private void OnDestory()
+		private void OnDestroy()
 		{
 			_buyResourceBtn.onClick.RemoveListener(CB_OnBuyResourceReq);
 			_items.Clear();
