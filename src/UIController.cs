@@ -595,8 +595,8 @@ namespace Digger
                 _deadMenu_RankUp.SetActive(true);
                 _deadMenu_rankChangeText.text = string.Format(Localization.GetText("END_PAGE_RANK_UP"), difference);
                 _deadMenu_RankUp.GetComponent<Animator>().Play("FlyIn");
-                // A listener is added on every qualifying death; AfterFlyOut clears them, but a
-                // banner never dismissed keeps its listener and the next death adds another.
+                // A listener is added on every qualifying death; AfterFlyOut or HideDeadMenu
+                // clears it.
                 _deadMenu_RankUpButton.onClick.AddListener(() =>
 				    {
 					    _deadMenu_RankUp.GetComponent<Animator>().Play("FlyOut");
@@ -625,6 +625,7 @@ namespace Digger
         {
             _dead.SetActive(false);
             _deadMenu_RankUp.SetActive(false);
+            _deadMenu_RankUpButton.onClick.RemoveAllListeners();
         }
 
         public void SetGoldNumber(int number)
