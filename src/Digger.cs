@@ -726,8 +726,8 @@ public class Digger : MonoBehaviour
 
 	/// <summary>
 	/// Recomputes everything that depends on the part layout after a part is added. Any active buff
-	/// is then redrawn on the new part set. Note that InitAttributes resets _power and _waterCool
-	/// to their unbuffed sums, so an active rocket or cooling buff no longer scales them.
+	/// is then redrawn on the new part set, and a rocket or cooling buff scales the new sums that
+	/// InitAttributes took.
 	/// </summary>
 	public void OnLevelUpOver()
 	{
@@ -785,20 +785,24 @@ public class Digger : MonoBehaviour
 			if (_buff._inverse) 
 			{
 				ShowGearDebuff (true, EGearType.Rocket);
+				_power = CollectAttribute (EGearType.Rocket) * 0.5f;
 			} 
 			else 
 			{
 				ShowGearBuff (true, EGearType.Rocket);
+				_power = CollectAttribute (EGearType.Rocket) * 1.5f;
 			}
 			break;
 		case EBuff.Watercool:
 			if (_buff._inverse) 
 			{
 				ShowGearDebuff (true, EGearType.WaterCool);
+				_waterCool = CollectAttribute (EGearType.WaterCool) * 0.5f;
 			} 
 			else 
 			{
 				ShowGearBuff (true, EGearType.WaterCool);
+				_waterCool = CollectAttribute (EGearType.WaterCool) * 1.5f;
 			}
 			break;
 		}
