@@ -187,9 +187,9 @@ namespace Digger
         /// Each sellable ShopItemType needs a case here. Any other type throws
         /// ArgumentOutOfRangeException before billing starts.
         /// </summary>
-        private string GetBillingCode(ShopItemType mType)
+        private string GetBillingCode(ShopItemType type)
         {
-            switch (mType)
+            switch (type)
             {
                 case ShopItemType.Gold_1:
                     return "001";
@@ -204,7 +204,7 @@ namespace Digger
                 case ShopItemType.Diamond_3:
                     return "007";
                 default:
-                    throw new System.ArgumentOutOfRangeException("mType", mType, null);
+                    throw new System.ArgumentOutOfRangeException("type", type, null);
             }
         }
 

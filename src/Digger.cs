@@ -261,7 +261,7 @@ public class Digger : MonoBehaviour
 	/// </summary>
 	public void GameUpdate(Underground underground)
 	{
-		UpdateLayer (underground);
+		UpdateLayser (underground);
 		HandleDig ();
 		HandleLevelUp ();
 		UpdateSuperMode ();
@@ -427,7 +427,7 @@ public class Digger : MonoBehaviour
 		}
 	}
 
-	public void UpdateLayer(Underground _underground)
+	public void UpdateLayser(Underground underground)
 	{
 		for (int i = 0; i < _gearSlots.Count; ++i) 
 		{
@@ -439,7 +439,7 @@ public class Digger : MonoBehaviour
 				Quaternion rotation = layser.GetRotation ();
 				Vector3 direction = layser.GetDirection ();
 				Vector3 worldPosition = slot.Gear._rigid.GetWorldPosition ();
-				var rayCastResult = _underground.RayCast (worldPosition, direction, layser._radius);
+				var rayCastResult = underground.RayCast (worldPosition, direction, layser._radius);
 				var visual = slot.Visual.GetComponent<LayserVisual> ();
 				var lineRenderer = visual.GetLineRenderer ();
 				var lineEnd = visual.GetLayserHead ();

@@ -101,20 +101,20 @@ namespace Digger
         /// </summary>
         public float GetSoilHP(Vector3 position)
         {
-            int lel = GetLevel(position);
-            return _soilHp + lel * _soilLevelupFactor * _soilHp;
+            int level = GetLevel(position);
+            return _soilHp + level * _soilLevelupFactor * _soilHp;
         }
 
         public float GetRockHP(Vector3 position)
         {
-            int lel = GetLevel(position);
-            return _rockHp + lel * _rockLevelupFactor * _rockHp;
+            int level = GetLevel(position);
+            return _rockHp + level * _rockLevelupFactor * _rockHp;
         }
 
         public float GetIceHP(Vector3 position)
         {
-            int lel = GetLevel(position);
-            return _iceHp + lel * _iceLevelupFactor * _iceHp;
+            int level = GetLevel(position);
+            return _iceHp + level * _iceLevelupFactor * _iceHp;
         }
 
         public float CollisionDamage { get { return _collisionDamage; } }
@@ -155,8 +155,7 @@ namespace Digger
         /// </summary>
         public int GetLevel(Vector3 position)
         {
-            int level = (int)((-position.y / _levelUpDistance));
-            return level;
+            return (int)(-position.y / _levelUpDistance);
         }
 
         public void UpdateGold(int number)
@@ -262,15 +261,15 @@ namespace Digger
         /// </summary>
         public int GetBombRate(Vector3 position)
         {
-            int lel = GetLevel(position);
-            int index = lel >= _bombRate.Count ? _bombRate.Count - 1 : lel;
+            int level = GetLevel(position);
+            int index = level >= _bombRate.Count ? _bombRate.Count - 1 : level;
             return _bombRate[index];
         }
 
         public float GetBombDamage(Vector3 position)
         {
-            int lel = GetLevel(position);
-            return _bombDamage + lel * _bombLevelupFactor * _bombDamage;
+            int level = GetLevel(position);
+            return _bombDamage + level * _bombLevelupFactor * _bombDamage;
         }
 
         public int GetGoldRate()
@@ -305,10 +304,10 @@ namespace Digger
         /// </summary>
         public float GetSuperModeFactor(Vector3 position)
         {
-            int lel = GetLevel(position);
-            float[] fs = new float[] { _soilLevelupFactor, _iceLevelupFactor, _rockLevelupFactor  };
-            float f = Mathf.Max(fs);
-            return f*lel+2;
+            int level = GetLevel(position);
+            float[] factors = new float[] { _soilLevelupFactor, _iceLevelupFactor, _rockLevelupFactor  };
+            float maxFactor = Mathf.Max(factors);
+            return maxFactor*level+2;
         }
 
         public int GetSuperModePrice(int count)

@@ -440,13 +440,13 @@ namespace Digger
         }
 
         /// <summary>
-        /// payGold selects the currency: 0 diamonds, 1 gold, 2 rewarded video; any other value is
+        /// payment selects the currency: 0 diamonds, 1 gold, 2 rewarded video; any other value is
         /// ignored.
         /// </summary>
-        private void OnRevive(int payGold)
+        private void OnRevive(int payment)
         {
             bool isPay = false;
-            switch (payGold)
+            switch (payment)
             {
                 case 0:
                     // Prices use the current revive count, so each revive in a run can cost more;

@@ -55,28 +55,28 @@ namespace Digger
 
 			var gridTransform = _gridtable [0].GetTransform ();
 			var rootRigid = _gridtable [0].GetRootRigid ();
-			List<int> _usedValidGrid = new List<int> ();
+			List<int> usedGrids = new List<int> ();
 			if (cameraRigid._x > rootRigid._x) 
 			{
 				// right
 				int i = FindGridGeneratedInPosition(gridTransform.position.x + rootRigid._width, gridTransform.position.y);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x + rootRigid._width , gridTransform.position.y, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x + rootRigid._width , gridTransform.position.y, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 					
 				// bottom right
 				i = FindGridGeneratedInPosition(gridTransform.position.x + rootRigid._width , gridTransform.position.y - rootRigid._height);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x + rootRigid._width , gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x + rootRigid._width , gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 
 				// bottom
 				i = FindGridGeneratedInPosition(gridTransform.position.x, gridTransform.position.y - rootRigid._height);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x, gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x, gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 			} 
 			else 
@@ -85,21 +85,21 @@ namespace Digger
 				int i = FindGridGeneratedInPosition(gridTransform.position.x - rootRigid._width, gridTransform.position.y);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x - rootRigid._width, gridTransform.position.y, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x - rootRigid._width, gridTransform.position.y, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 
 				// bottom left
 				i = FindGridGeneratedInPosition(gridTransform.position.x - rootRigid._width , gridTransform.position.y - rootRigid._height);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x - rootRigid._width , gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x - rootRigid._width , gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 
 				// bottom
 				i = FindGridGeneratedInPosition(gridTransform.position.x, gridTransform.position.y - rootRigid._height);
 				if (i < 0) 
 				{
-					PregnerateUnusedGrid (gridTransform.position.x, gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, _usedValidGrid);
+					PregnerateUnusedGrid (gridTransform.position.x, gridTransform.position.y - rootRigid._height, rootRigid._width, rootRigid._height, _size, usedGrids);
 				}
 			}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Digger
 {
 	/// <summary>
-	/// Exposes the beam line and the beam head that Digger.UpdateLayer places each frame.
+	/// Exposes the beam line and the beam head that Digger.UpdateLayser places each frame.
 	/// </summary>
 	public class LayserVisual : GearVisual {
 		[SerializeField]

@@ -19,16 +19,16 @@ namespace Digger
             // ["2","English","ChineseSimplified","HI","1","0","Hello"] maps HI to Hello for
             // English.
             int languagesCount = int.Parse(_translations[0]);
-            string[] strArray = new string[languagesCount];
-            Array.Copy(_translations, 1, strArray, 0, languagesCount);
+            string[] languageNames = new string[languagesCount];
+            Array.Copy(_translations, 1, languageNames, 0, languagesCount);
             int index = 1 + languagesCount;
             while (index < _translations.Length)
             {
                 string key = _translations[index];
-                int keysCount = int.Parse(_translations[index + 1]);
-                for (int i = 0; i < keysCount; i++)
+                int pairCount = int.Parse(_translations[index + 1]);
+                for (int i = 0; i < pairCount; i++)
                 {
-                    string langString = strArray[int.Parse(_translations[index + 2 + 2 * i])];
+                    string langString = languageNames[int.Parse(_translations[index + 2 + 2 * i])];
                     string languageTranslation = _translations[index + 2 + (2 * i) + 1];
                     // Language names must match SystemLanguage member names exactly, or Enum.Parse
                     // throws.
@@ -46,7 +46,7 @@ namespace Digger
                         Localization.Locales[sysLanguage][key] = languageTranslation;
                     }
                 }
-                index += 2 + (keysCount * 2);
+                index += 2 + (pairCount * 2);
             }
         }
 

@@ -108,16 +108,16 @@ namespace Digger
         void ReceiveReward(RewardItemData data)
         {
             // The flag is cleared before granting, so one watched video doubles only one claim.
-            int multiRewardPeriod = (_isDoubleReward) ? 2 : 1;
+            int rewardMultiplier = _isDoubleReward ? 2 : 1;
             _isDoubleReward = false;
 
             switch (data.itemType)
             {
                 case ItemType.Gold:
-                    MonoSingleton<Game>.Instance.GameData.RechargeGold(data.amount*multiRewardPeriod);
+                    MonoSingleton<Game>.Instance.GameData.RechargeGold(data.amount*rewardMultiplier);
                     break;
                 case ItemType.Diamond:
-                    MonoSingleton<Game>.Instance.GameData.RechargeDiamond(data.amount* multiRewardPeriod);
+                    MonoSingleton<Game>.Instance.GameData.RechargeDiamond(data.amount* rewardMultiplier);
                     break;
                 default:
                     break;

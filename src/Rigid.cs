@@ -55,24 +55,23 @@ namespace Digger
 		{
 			// Corners are carried through world space into the other body's local frame, so the
 			// result is that frame's axis-aligned bounds of this box.
-			Vector3 _corner0 = worldSpace.WorldToLocal( this.LocalToWorld(corner0));
-			Vector3 _corner1 = worldSpace.WorldToLocal( this.LocalToWorld(corner1));
-			Vector3 _corner2 = worldSpace.WorldToLocal( this.LocalToWorld(corner2));
-			Vector3 _corner3 = worldSpace.WorldToLocal( this.LocalToWorld(corner3));
-			Vector2 value;
-			value = new Vector2();
+			Vector3 corner0InSpace = worldSpace.WorldToLocal( this.LocalToWorld(corner0));
+			Vector3 corner1InSpace = worldSpace.WorldToLocal( this.LocalToWorld(corner1));
+			Vector3 corner2InSpace = worldSpace.WorldToLocal( this.LocalToWorld(corner2));
+			Vector3 corner3InSpace = worldSpace.WorldToLocal( this.LocalToWorld(corner3));
+			Vector2 value = new Vector2();
 			switch(axis)
 			{
 			// X and NX share one interval; the sign is handled only by GetWorldNormal.
 			case EAxis.X:
 			case EAxis.NX:
-				value.x = Mathf.Min(Mathf.Min(Mathf.Min(_corner0.x,_corner1.x),_corner2.x),_corner3.x);
-				value.y = Mathf.Max(Mathf.Max(Mathf.Max(_corner0.x,_corner1.x),_corner2.x),_corner3.x);
+				value.x = Mathf.Min(Mathf.Min(Mathf.Min(corner0InSpace.x,corner1InSpace.x),corner2InSpace.x),corner3InSpace.x);
+				value.y = Mathf.Max(Mathf.Max(Mathf.Max(corner0InSpace.x,corner1InSpace.x),corner2InSpace.x),corner3InSpace.x);
 				break;
 			case EAxis.Y:
 			case EAxis.NY:
-				value.x = Mathf.Min(Mathf.Min(Mathf.Min(_corner0.y,_corner1.y),_corner2.y),_corner3.y);
-				value.y = Mathf.Max(Mathf.Max(Mathf.Max(_corner0.y,_corner1.y),_corner2.y),_corner3.y);
+				value.x = Mathf.Min(Mathf.Min(Mathf.Min(corner0InSpace.y,corner1InSpace.y),corner2InSpace.y),corner3InSpace.y);
+				value.y = Mathf.Max(Mathf.Max(Mathf.Max(corner0InSpace.y,corner1InSpace.y),corner2InSpace.y),corner3InSpace.y);
 				break;
 			}
 			return value;
@@ -81,8 +80,7 @@ namespace Digger
 		// Get the projection of this Rigid object onto the specified axis defined by the local space
 		public Vector2 ProjectOnAxis(EAxis axis)
 		{
-			Vector2 value;
-			value = new Vector2();
+			Vector2 value = new Vector2();
 			switch(axis)
 			{
 			case EAxis.X:

@@ -381,14 +381,14 @@ namespace Digger
         /// Uses pointer down/up instead of onClick so holding a steering button gives continuous
         /// input; the button must already carry an EventTrigger or this throws.
         /// </summary>
-        private void BindEvent(Button button, UnityEvent<bool> _event)
+        private void BindEvent(Button button, UnityEvent<bool> buttonEvent)
         {
             var trigger = button.GetComponent<EventTrigger>();
             trigger.triggers.Add(CreateEventTriggerEntry(EventTriggerType.PointerDown, (e) => {
-                _event.Invoke(true);
+                buttonEvent.Invoke(true);
             }));
             trigger.triggers.Add(CreateEventTriggerEntry(EventTriggerType.PointerUp, (e) => {
-                _event.Invoke(false);
+                buttonEvent.Invoke(false);
             }));
             
         }

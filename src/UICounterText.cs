@@ -45,8 +45,8 @@ namespace Digger
             else
             {
                 // Linear progress truncated, e.g. halfway through toward 200 shows 100.
-                int width = (int)((_timer / _duration) * (float)_target);
-                _text.text = string.Format("{0}", width);
+                int count = (int)((_timer / _duration) * _target);
+                _text.text = string.Format("{0}", count);
             }
         }
 

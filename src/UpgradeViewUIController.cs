@@ -121,14 +121,14 @@ namespace Digger
 			switch (res)
 			{
 				case EResourceType.Gold:
-					var re = Game.Instance.GameData.ConsumeGold(amount);
+					var goldPaid = Game.Instance.GameData.ConsumeGold(amount);
 					UpdateResourceSummary(Game.Instance.GameData);
-					return re;
+					return goldPaid;
 
 				case EResourceType.Gem:
-					var re2 = Game.Instance.GameData.ConsumeDiamond(amount);
+					var gemPaid = Game.Instance.GameData.ConsumeDiamond(amount);
 					UpdateResourceSummary(Game.Instance.GameData);
-					return re2;
+					return gemPaid;
 
 				default:
 					throw new ArgumentOutOfRangeException (nameof (res), res, null);
@@ -166,9 +166,9 @@ namespace Digger
 
 		private void InitUpgradableItems()
 		{
-			var MaxLevel = _spriteDataBase.GetConfiguratedMaxLevel ();
+			var maxLevel = _spriteDataBase.GetConfiguratedMaxLevel ();
 
-			for (var i = 0; i < MaxLevel; i++)
+			for (var i = 0; i < maxLevel; i++)
 			{
 				var newEntity = Instantiate(_listItemPrefab);
 				

@@ -111,12 +111,12 @@ internal sealed class LifeHooks
         return hooks;
     }
 
-    static MethodInfo Find(Type type, string name, Type[] arguments)
+    static MethodInfo Find(Type type, string name, Type[] parameterTypes)
     {
         MethodInfo method = null;
         for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
-            method = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, arguments, null);
+            method = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, parameterTypes, null);
         }
         return method;
     }

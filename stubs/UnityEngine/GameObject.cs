@@ -50,9 +50,9 @@ public sealed class GameObject : Object
     {
         if (m_Active != value)
         {
-            bool was = activeInHierarchy;
+            bool wasActive = activeInHierarchy;
             m_Active = value;
-            Engine.ActivationChanged(this, was);
+            Engine.ActivationChanged(this, wasActive);
         }
     }
 
