@@ -51,7 +51,7 @@ namespace Digger
 			buff._type = lst[Random.Range(0, lst.Count)];
 			// Random.Range on ints excludes the maximum, so 0 to 9 are drawn and 4 of 10 outcomes
 			// (40%) give an inverse buff.
-			buff._inverse = Random.Range(0, 10) <= 3 ? true : false;
+			buff._inverse = Random.Range(0, 10) <= 3;
 			buff.Init();
 			return buff;
 		}

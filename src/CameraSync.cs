@@ -42,8 +42,6 @@ namespace Digger
             {
                 position.y = _digger.transform.position.y;
             }
-            Vector3 a = Vector3.zero;
-
             _camera.transform.position = position;
         }
 

@@ -436,7 +436,6 @@ public class Digger : MonoBehaviour
 			{
 				var layser = (LayserUpdator)slot.Gear._updator;
 				layser.Update ();
-				Quaternion rotation = layser.GetRotation ();
 				Vector3 direction = layser.GetDirection ();
 				Vector3 worldPosition = slot.Gear._rigid.GetWorldPosition ();
 				var rayCastResult = underground.RayCast (worldPosition, direction, layser._radius);
@@ -494,10 +493,7 @@ public class Digger : MonoBehaviour
 		for (int i = 0; i < _collisionData.Count; ++i) 
 		{
 			RigidCollisionData data = _collisionData [i];
-			var gearRigid = data._rigid1;
-
 			var groundRigid = data._rigid2;
-			var gear = (Gear)gearRigid._owner;
 			var ground = (Ground)groundRigid._owner;
 
 			if (_groundDestroyList.Contains (ground)) 

@@ -115,7 +115,7 @@ namespace Digger
         /// </summary>
         public void Reset(bool resetAll = false)
         {
-            _gold += (int)(_oneTurnGold);
+            _gold += (int)_oneTurnGold;
 
             _oneTurnDiamond = 0;
             _oneTurnGold = 0;

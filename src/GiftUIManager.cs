@@ -188,9 +188,8 @@ namespace Digger
 
         private void SwitchToNextGift()
         {
-            int currentIndex = (int)m_giftType;
             // The button is hidden once the chain of gifts runs out.
-            int nextIndex = ++currentIndex;
+            int nextIndex = (int)m_giftType + 1;
             if (nextIndex >= (int)GiftType.Count)
             {
                 m_giftType = GiftType.Invalid;

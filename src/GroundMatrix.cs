@@ -45,7 +45,7 @@ namespace Digger
 			}
 
 			float height = (camera.orthographicSize + 1) * 2;
-			float width = (float)Screen.width / (float)Screen.height * height;
+			float width = (float)Screen.width / Screen.height * height;
 			AxisAlignRigid cameraRigid = new AxisAlignRigid ();
 			cameraRigid._width = width;
 			cameraRigid._height = height;

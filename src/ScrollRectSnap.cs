@@ -215,8 +215,7 @@ public class ScrollRectSnap : MonoBehaviour {
 		{
 			// No points fall back to a single point at the start position, so indexing never hits
 			// an empty array.
-			float data = _scroll.horizontal ? 0 : 1;
-			_points = new float[]{data};
+			_points = new float[]{_scroll.horizontal ? 0 : 1};
 		}
 	}
 

@@ -411,7 +411,7 @@ namespace Digger
         /// </summary>
         public void SetGold(int current, int max)
         {
-            float number = (float)current / (float)max;
+            float number = (float)current / max;
             number = Mathf.Min(1, number);
             _goldImage.fillAmount = number;
         }

@@ -60,8 +60,7 @@ public class FPSCounter : MonoBehaviour
 	}
 
 	void OnGUI() {
-		string s2 = System.String.Format("\nVerts: {0}", vertexsNum);
-		_textComponent.text = _fps + s2;
+		_textComponent.text = _fps + System.String.Format("\nVerts: {0}", vertexsNum);
 	}
 } 
 }
