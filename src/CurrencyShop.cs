@@ -13,7 +13,7 @@ namespace Digger
     public class CurrencyShop : MonoBehaviour
     {
         [SerializeField] private Button m_closeButton;
-        [SerializeField] private CurrencyShopItem[] m_itemArray = new CurrencyShopItem[6];
+        [SerializeField] private CurrencyShopItem[] m_itemArray = new CurrencyShopItem[(int)ShopItemType.Count];
 
         [SerializeField] private string gold1_name;
         [SerializeField] private string gold2_name;

@@ -33,11 +33,11 @@ namespace Digger
         /// <summary>
         /// One total per leaderboard; indices must be 0 to 2.
         /// </summary>
-        public int[] _totalUserLeaderboard = new int[3];
+        public int[] _totalUserLeaderboard = new int[(int)LeaderboardType.Count];
         /// <summary>
         /// Six shop items; set to true only by FirstLaunchInit, otherwise they load as false.
         /// </summary>
-        public bool[] _shopItemFirstBuyAvailableArray = new bool[6];
+        public bool[] _shopItemFirstBuyAvailableArray = new bool[(int)ShopItemType.Count];
 
         float _oneTurnGold;
         float _goldFactor;

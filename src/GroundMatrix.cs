@@ -13,7 +13,7 @@ namespace Digger
 
         public void Init(GroundPool pool, Underground underground, GameObject[] background)
         {
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < _gridtable.Length; ++i)
             {
                 _gridtable[i] = new GroundGrid();
                 _gridtable[i].Init(pool, underground, background[i]);
@@ -22,7 +22,7 @@ namespace Digger
 
 		public void Reset()
 		{
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < _gridtable.Length; ++i)
 			{
 				_gridtable[i].Reset ();
 			}
@@ -103,7 +103,7 @@ namespace Digger
 				}
 			}
 
-			for (int i = 1; i < 4; ++i) 
+			for (int i = 1; i < _gridtable.Length; ++i) 
 			{
 				GroundGrid grid = _gridtable [i];
 				RigidCollisionData cd = Rigid.AxisAlignDetect (grid.GetRootRigid(), cameraRigid);
@@ -126,7 +126,7 @@ namespace Digger
 
 		private int FindGridGeneratedInPosition(float x, float y)
 		{
-			for (int i = 1; i < 4; ++i) 
+			for (int i = 1; i < _gridtable.Length; ++i) 
 			{
 				GroundGrid grid = _gridtable [i];
 				if (grid.Generated) 
@@ -146,7 +146,7 @@ namespace Digger
 		/// </summary>
 		private void PregnerateUnusedGrid(float x, float y, float width, float height, float size, List<int> usedList)
 		{
-			for (int i = 1; i < 4; ++i) 
+			for (int i = 1; i < _gridtable.Length; ++i) 
 			{
 				GroundGrid grid = _gridtable [i];
 				if (!grid.Generated && !usedList.Contains(i)) 
@@ -163,7 +163,7 @@ namespace Digger
 		/// </summary>
 		public int FindInside(Vector3 position)
 		{
-			for (int i = 0; i < 4; ++i) 
+			for (int i = 0; i < _gridtable.Length; ++i) 
 			{
 				GroundGrid grid = _gridtable [i];
 				Rigid rigid = grid.GetRootRigid ();
@@ -182,7 +182,7 @@ namespace Digger
         public List<Rigid> GetRigidList(Vector3 center, Vector2 size, Transform transform)
         {
 			_rigidList.Clear ();
-            for(int i = 0; i < 4; ++i)
+            for(int i = 0; i < _gridtable.Length; ++i)
             {
                 GroundGrid grid = _gridtable[i];
                 if (grid.Generated)
@@ -233,7 +233,7 @@ namespace Digger
 
             if(xd < yd)
             {
-                for(int i = 0; i < 4; ++i)
+                for(int i = 0; i < _gridtable.Length; ++i)
                 {
                     GroundGrid temp = _gridtable[i];
                     if (i != inside && temp.Generated && Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) &&
@@ -246,7 +246,7 @@ namespace Digger
             }
             else
             {
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < _gridtable.Length; ++i)
                 {
                     GroundGrid temp = _gridtable[i];
                     if (i != inside && temp.Generated && !Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) && 

@@ -42,7 +42,7 @@ namespace Digger
         /// entries.
         /// </summary>
         [SerializeField]
-        private RankSetting[] m_leaderboards = new RankSetting[3];
+        private RankSetting[] m_leaderboards = new RankSetting[(int)LeaderboardType.Count];
 
         [SerializeField]
         private string m_startDate = "2016-3-1";
@@ -207,7 +207,7 @@ namespace Digger
         private void PrepareRankUI(int score)
         {
             m_highestScore.text = String.Format(Localization.GetText("HIGHEST_SCORE_FIELD"), score);
-            string[] rankNames = new string[3];
+            string[] rankNames = new string[(int)LeaderboardType.Count];
             rankNames[0] = Localization.GetText("LEADERBOARD_JUNIOR");
             rankNames[1] = Localization.GetText("LEADERBOARD_SENIOR");
             rankNames[2] = Localization.GetText("LEADERBOARD_MASTER");

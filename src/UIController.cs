@@ -193,10 +193,10 @@ namespace Digger
         Button _backFromPause;
 
         [SerializeField]
-        Image[] _buff = new Image[7];
+        Image[] _buff = new Image[(int)EBuff.Count];
 
         [SerializeField]
-        Image[] _debuff = new Image[7];
+        Image[] _debuff = new Image[(int)EBuff.Count];
 
         [SerializeField]
         CurrencyShop _currencyShop;
@@ -341,9 +341,9 @@ namespace Digger
                 _moreGameBtn.transform.position = _aboutBtn.transform.position;
             }
 
-            // Assumes both buff arrays hold at least 7 entries with a parent object each; a
+            // Assumes both buff arrays hold an entry with a parent object for each EBuff value; a
             // shorter inspector array throws here.
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)EBuff.Count; i++)
             {
                 _buff[i].transform.parent.gameObject.SetActive(false);
                 _debuff[i].transform.parent.gameObject.SetActive(false);
