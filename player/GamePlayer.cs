@@ -135,7 +135,7 @@ namespace Digger.Player
 
         // ---- screen ----
 
-        static bool OnScreen(GameObject go)
+        static bool IsElement(GameObject go)
         {
             var image = go.GetComponent<Image>();
             return go.GetComponent<Text>() != null || go.GetComponent<Button>() != null || go.GetComponent<Toggle>() != null
@@ -155,7 +155,7 @@ namespace Digger.Player
 
         static void Walk(Transform t, List<GameObject> list)
         {
-            if (OnScreen(t.gameObject)) list.Add(t.gameObject);
+            if (IsElement(t.gameObject)) list.Add(t.gameObject);
             for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), list);
         }
 
