@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 
 namespace DiggerTests
 {
-    public class MenuJobTests
+    public class MenuTests
     {
         static GameData Data { get { return Game.Instance.GameData; } }
 
@@ -60,7 +60,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job09_UpgradeViewBuysWithGoldAndGemsAndUsesOwnedLevels()
+        public void UpgradeViewBuysWithGoldAndGemsAndUsesOwnedLevels()
         {
             var p = TestSession.StartAgain(); // 100 gold from day 1
             string s = p.Screen();
@@ -110,7 +110,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job10_CurrencyShopBillsThroughTheSdkAndRunsCloseListeners()
+        public void CurrencyShopBillsThroughTheSdkAndRunsCloseListeners()
         {
             var p = TestSession.StartAgain();
             int closed = 0;
@@ -134,14 +134,14 @@ namespace DiggerTests
             Assert.Contains("gemTxt: 20", s);
             Assert.Contains("amountText_Diamond_1: 10", s);
             Assert.DoesNotContain("discountLabel_Diamond_1", s);
-            Assert.False(Data.IsShopItemFirstBuyAvailable(3));
+            Assert.False(Data.IsShopItemFirstBuyAvailable((int)ShopItemType.Diamond_1));
             p.Tap("closeButton");
             Assert.Equal(1, closed);
             Assert.DoesNotContain("[button_Gold_1]", p.Screen());
         }
 
         [Fact]
-        public void Job11_GiftPanelShowsItsImageAndBillsUnpaid()
+        public void GiftPanelShowsItsImageAndBillsUnpaid()
         {
             var p = TestSession.StartAgain();
             p.Tap("giftUIMgr");
@@ -188,7 +188,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job12_DailyRewardClaimsAdvanceTheStreakAndAMissedDayRestartsIt()
+        public void DailyRewardClaimsAdvanceTheStreakAndAMissedDayRestartsIt()
         {
             string folder = TestSession.NewFolder();
             var p = TestSession.Start(folder);
@@ -224,16 +224,16 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job13_LeaderboardSeedsRanksOnANewBestNotifiesInBackgroundAndDropsOverDays()
+        public void LeaderboardSeedsRanksOnANewBestNotifiesInBackgroundAndDropsOverDays()
         {
             string folder = TestSession.NewFolder();
             var p = TestSession.Start(folder);
-            Assert.True(Data.GetLeaderboardTotalUser(0) >= 2000 && Data.GetLeaderboardTotalUser(2) >= 50);
+            Assert.True(Data.GetLeaderboardTotalUser((int)LeaderboardType.Junior) >= 2000 && Data.GetLeaderboardTotalUser((int)LeaderboardType.Master) >= 50);
             p.Tap("buttonImage_day1");
             p = TestSession.Start(folder); // a later launch: no tutorial in the run
             p.Tap("leaderboardButton");
             string s = p.Screen();
-            Assert.Contains("amountText_Junior: " + Data.GetLeaderboardTotalUser(0) + " players", s);
+            Assert.Contains("amountText_Junior: " + Data.GetLeaderboardTotalUser((int)LeaderboardType.Junior) + " players", s);
             Assert.Contains("rankText_Junior: You beat 0% of players", s);
             Assert.Contains("rankText_Senior: 500m more to reach Senior", s);
             p.Tap("button");
@@ -254,18 +254,18 @@ namespace DiggerTests
             p.Foreground();
             Assert.Empty(LocalNotification.Pending);
 
-            int juniors = Data.GetLeaderboardTotalUser(0);
+            int juniors = Data.GetLeaderboardTotalUser((int)LeaderboardType.Junior);
             Data.SetLastLeaderboardCheckDay(Data.GetLastLeaderboardCheckDay() - 3);
             Game.Instance.Save();
             p = TestSession.Start(folder);
             p.Tap("leaderboardButton");
-            Assert.True(Data.GetLeaderboardTotalUser(0) >= juniors + 15);
+            Assert.True(Data.GetLeaderboardTotalUser((int)LeaderboardType.Junior) >= juniors + 15);
             Assert.Equal(50 - 9, Data.GetPlayerRankPercentage());
             Assert.Contains("rankText_Junior: You beat 41% of players", p.Screen());
         }
 
         [Fact]
-        public void Job14_FreeGemsByVideoUpToTheDailyLimit()
+        public void FreeGemsByVideoUpToTheDailyLimit()
         {
             string folder = TestSession.NewFolder();
             new GamePlayer(folder).Run("tap buttonImage_day1");
@@ -283,7 +283,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job15_ProgressIsSavedEncryptedAndLoadedOnTheNextStart()
+        public void ProgressIsSavedEncryptedAndLoadedOnTheNextStart()
         {
             string folder = TestSession.NewFolder();
             var p = TestSession.Start(folder);
@@ -328,7 +328,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job17_TextsFollowTheSystemLanguageAndLocaleChanges()
+        public void TextsFollowTheSystemLanguageAndLocaleChanges()
         {
             var culture = CultureInfo.CurrentUICulture;
             try
@@ -352,26 +352,26 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job18_AboutPanelAndMoreGames()
+        public void AboutPanelAndMoreGames()
         {
             var p = TestSession.StartAgain();
             p.Tap("aboutBtn");
             Assert.Contains("aboutPanelLabel: Digger: dig deep", p.Screen());
             p.Tap("closeAboutBtn");
             Assert.DoesNotContain("aboutPanelLabel", p.Screen());
-            var output = Console.Out;
+            var console = Console.Out;
             var written = new StringWriter();
             try
             {
                 Console.SetOut(written);
                 p.Tap("moreGameBtn");
             }
-            finally { Console.SetOut(output); }
+            finally { Console.SetOut(console); }
             Assert.Contains("[billing] more games page", written.ToString());
         }
 
         [Fact]
-        public void Job19_FpsCounterSplashAndSpinningDecoration()
+        public void FpsCounterSplashAndSpinningDecoration()
         {
             var p = TestSession.StartAgain();
             var spin = Object.FindObjectOfType<SelfRotate>().transform;
@@ -385,7 +385,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job21_UpgradeListPagesSnapsAndScrollsToTheEquippedLevel()
+        public void UpgradeListPagesSnapsAndScrollsToTheEquippedLevel()
         {
             var p = TestSession.StartAgain();
             Assert.Contains("scrollView = 0.00", p.Screen());

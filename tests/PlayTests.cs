@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text.RegularExpressions;
-using DalmeBex;
 using Digger;
 using Digger.Player;
 using UnityEngine;
@@ -9,8 +8,8 @@ using Assert = Xunit.Assert;
 
 namespace DiggerTests
 {
-    /// <summary>The play jobs (DESIGN.md 2-8, 16, 20), each driven through the player's taps, holds, keys and waits.</summary>
-    public class PlayJobTests
+    /// <summary>Playing a run, each test driven through the player's taps, holds, keys and waits.</summary>
+    public class PlayTests
     {
         static bool Shows(GamePlayer p, string text) { return p.Screen().Contains(text); }
 
@@ -59,7 +58,7 @@ namespace DiggerTests
         static float Tilt(Digger.Digger d) { float z = d.transform.rotation.eulerAngles.z; return z > 180 ? z - 360 : z; }
 
         [Fact]
-        public void Job02_DigARun()
+        public void DigARun()
         {
             var p = TestSession.StartAgain();
             p.Tap("startToPlay");
@@ -83,8 +82,8 @@ namespace DiggerTests
 
             Until(p, () => digger.transform.position.y < -22);
             Assert.Equal(digger.transform.position.x, camera.position.x, 3);
-            var ground = Object.FindObjectOfType<Underground>().GetRigidList(digger.GetCenter(), new Vector2(8, 8), digger.transform);
-            Assert.Contains(ground, r => r.GetWorldPosition().y < -22);
+            var rigids = Object.FindObjectOfType<Underground>().GetRigidList(digger.GetCenter(), new Vector2(8, 8), digger.transform);
+            Assert.Contains(rigids, r => r.GetWorldPosition().y < -22);
             var strategies = Get<System.Collections.Generic.List<UndergroundGenerateStrategy>>(Object.FindObjectOfType<Underground>(), "_strategies");
             var clusters = strategies.SelectMany(s => Get<System.Collections.IList>(s, "_instances").Cast<UndergroundGenerateInstance>()).ToList();
             Assert.NotEmpty(clusters);
@@ -92,7 +91,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job03_LevelUpAddsEachGear()
+        public void LevelUpAddsEachGear()
         {
             var p = TestSession.StartAgain();
             p.Tap("startToPlay");
@@ -127,14 +126,14 @@ namespace DiggerTests
                 p.Tap("retry");
             }
 
-            var laser = digger.GetComponentsInChildren<GearSlot>().First(s => s.Gear._type == EGearType.Layser);
-            var line = laser.Visual.GetComponent<LayserVisual>().GetLineRenderer();
+            var laserSlot = digger.GetComponentsInChildren<GearSlot>().First(s => s.Gear._type == EGearType.Layser);
+            var line = laserSlot.Visual.GetComponent<LayserVisual>().GetLineRenderer();
             var underground = Object.FindObjectOfType<Underground>();
             var aimed = new System.Collections.Generic.HashSet<Ground>();
             var ends = new System.Collections.Generic.HashSet<Vector3>();
             for (int i = 0; i < 60; i++)
             {
-                var hit = underground.RayCast(laser.Gear._rigid.GetWorldPosition(), ((LayserUpdator)laser.Gear._updator).GetDirection(), Game.Instance.LayserRadius).ground;
+                var hit = underground.RayCast(laserSlot.Gear._rigid.GetWorldPosition(), ((LayserUpdator)laserSlot.Gear._updator).GetDirection(), Game.Instance.LayserRadius).ground;
                 if (hit != null) aimed.Add(hit);
                 ends.Add(line.GetPosition(1));
                 p.Frame();
@@ -144,7 +143,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job04_BuffBlockShowsItsIconForFiveSeconds()
+        public void BuffBlockShowsItsIconForFiveSeconds()
         {
             var p = TestSession.StartAgain();
             p.Tap("startToPlay");
@@ -172,7 +171,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job05_SuperModeFreeThenPaidThenThroughTheShop()
+        public void SuperModeFreeThenPaidThenThroughTheShop()
         {
             var p = TestSession.StartAgain();
             var data = Game.Instance.GameData;
@@ -208,7 +207,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job06_LavaDeathAndRevivesByVideoGoldAndGems()
+        public void LavaDeathAndRevivesByVideoGoldAndGems()
         {
             var p = TestSession.StartAgain();
             var data = Game.Instance.GameData;
@@ -248,7 +247,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job07_DeadMenuCountsUpThenReplayAndBackToTitleBankTheGold()
+        public void DeadMenuCountsUpThenReplayAndBackToTitleBankTheGold()
         {
             string folder = TestSession.NewFolder();
             var p = TestSession.Start(folder);
@@ -275,17 +274,17 @@ namespace DiggerTests
             Assert.True(Number(p, "distance_text") > 0);
             StallUntilDeath(p);
             p.Tap("reviveCancal");
-            int second = Game.Instance.GameData.GetOneTurnGold();
+            int secondGold = Game.Instance.GameData.GetOneTurnGold();
             Assert.Equal(100 + gold, Game.Instance.GameData._gold);
             p.Tap("backToTitle");
             Assert.Contains("[startToPlay]", p.Screen());
-            Assert.Contains("goldTxt: " + (100 + gold + second), p.Screen());
+            Assert.Contains("goldTxt: " + (100 + gold + secondGold), p.Screen());
             p = TestSession.Start(folder);
-            Assert.Contains("goldTxt: " + (100 + gold + second), p.Screen());
+            Assert.Contains("goldTxt: " + (100 + gold + secondGold), p.Screen());
         }
 
         [Fact]
-        public void Job08_PauseByButtonOrEscapeAndTheSavedReverseToggle()
+        public void PauseByButtonOrEscapeAndTheSavedReverseToggle()
         {
             string folder = TestSession.NewFolder();
             var p = TestSession.Start(folder);
@@ -333,7 +332,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job16_TutorialStepsOnAFirstLaunchOnly()
+        public void TutorialStepsOnAFirstLaunchOnly()
         {
             var p = TestSession.Start();
             p.Tap("buttonImage_day1");
@@ -372,7 +371,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Job20_SoundCues()
+        public void SoundCues()
         {
             var p = TestSession.StartAgain();
             System.Func<string, AudioSource> source = f => Get<AudioSource>(Audio.Instance, f);
@@ -399,10 +398,10 @@ namespace DiggerTests
             Assert.True(source("_bgm_mainmenu").isPlaying);
         }
 
-        // ---- rules the jobs rest on ----
+        // ---- rules a run rests on ----
 
         [Fact]
-        public void Rule_LevelUpLeftByBackToTitleOrRetryIsNotResumedOnTheNextRun()
+        public void LevelUpLeftByBackToTitleOrRetryIsNotResumedOnTheNextRun()
         {
             var p = TestSession.StartAgain();
             p.Tap("startToPlay");
@@ -420,7 +419,7 @@ namespace DiggerTests
         }
 
         [Fact]
-        public void Rule_OverheatOpensTheReviveMenuAndItsCountdownEndsTheRun()
+        public void OverheatOpensTheReviveMenuAndItsCountdownEndsTheRun()
         {
             var p = TestSession.StartAgain();
             p.Tap("startToPlay");
