@@ -235,11 +235,11 @@ namespace Digger
             {
                 for(int i = 0; i < _gridtable.Length; ++i)
                 {
-                    GroundGrid temp = _gridtable[i];
-                    if (i != inside && temp.Generated && Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) &&
-                        !Mathf.Approximately(temp.GetRootRigid()._x, rigid._x))
+                    GroundGrid nextGrid = _gridtable[i];
+                    if (i != inside && nextGrid.Generated && Mathf.Approximately(nextGrid.GetRootRigid()._y, rigid._y) &&
+                        !Mathf.Approximately(nextGrid.GetRootRigid()._x, rigid._x))
                     {
-                        result = temp.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
+                        result = nextGrid.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
                         return result;
                     }
                 }
@@ -248,11 +248,11 @@ namespace Digger
             {
                 for (int i = 0; i < _gridtable.Length; ++i)
                 {
-                    GroundGrid temp = _gridtable[i];
-                    if (i != inside && temp.Generated && !Mathf.Approximately(temp.GetRootRigid()._y, rigid._y) && 
-                        Mathf.Approximately(temp.GetRootRigid()._x, rigid._x))
+                    GroundGrid nextGrid = _gridtable[i];
+                    if (i != inside && nextGrid.Generated && !Mathf.Approximately(nextGrid.GetRootRigid()._y, rigid._y) && 
+                        Mathf.Approximately(nextGrid.GetRootRigid()._x, rigid._x))
                     {
-                        result = temp.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
+                        result = nextGrid.RayCast(result.position, direction, distance - Vector3.Distance(position, result.position));
                         return result;
                     }
                 }

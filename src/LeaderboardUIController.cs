@@ -129,8 +129,8 @@ namespace Digger
                 for (int i = 0; i < m_leaderboards.Length; i++)
                 {
                     float baseValue = UnityEngine.Random.Range(m_leaderboards[i].initPlayerAmountRange[0], m_leaderboards[i].initPlayerAmountRange[1]);
-                    int baseNumExLimit = Mathf.CeilToInt(baseValue);
-                    Game.Instance.GameData.SetLeaderboardTotalUser(i, baseNumExLimit);
+                    int initialUsers = Mathf.CeilToInt(baseValue);
+                    Game.Instance.GameData.SetLeaderboardTotalUser(i, initialUsers);
                 }
 
                 if (dayCount > 0)
@@ -138,11 +138,11 @@ namespace Digger
                     for (int i = 0; i < m_leaderboards.Length; i++)
                     {
                         float baseValue = UnityEngine.Random.Range(m_leaderboards[i].growthPlayerAmountRange[0], m_leaderboards[i].growthPlayerAmountRange[1]);
-                        int baseNumExLimit = Mathf.CeilToInt(baseValue);
+                        int dailyGrowth = Mathf.CeilToInt(baseValue);
 
-                        int shiftUserNum = baseNumExLimit * dayCount;
-                        int newUserCount = Game.Instance.GameData.GetLeaderboardTotalUser(i);
-                        Game.Instance.GameData.SetLeaderboardTotalUser(i, newUserCount + shiftUserNum);
+                        int addedUsers = dailyGrowth * dayCount;
+                        int userCount = Game.Instance.GameData.GetLeaderboardTotalUser(i);
+                        Game.Instance.GameData.SetLeaderboardTotalUser(i, userCount + addedUsers);
                     }
                 }
                 // Saving the day lets UpdateRankByTime add only the days after this one.
@@ -268,13 +268,13 @@ namespace Digger
                     for (int i = 0; i < m_leaderboards.Length; i++)
                     {
                         float baseValue = UnityEngine.Random.Range(m_leaderboards[i].growthPlayerAmountRange[0], m_leaderboards[i].growthPlayerAmountRange[1]);
-                        int baseNumExLimit = Mathf.CeilToInt(baseValue);
+                        int dailyGrowth = Mathf.CeilToInt(baseValue);
 
                         // The same random growth is used for every missed day, so a gap of n days
                         // adds the daily amount times n.
-                        int shiftUserNum = baseNumExLimit * dayDiff;
-                        int newUserCount = Game.Instance.GameData.GetLeaderboardTotalUser(i);
-                        Game.Instance.GameData.SetLeaderboardTotalUser(i, newUserCount + shiftUserNum);
+                        int addedUsers = dailyGrowth * dayDiff;
+                        int userCount = Game.Instance.GameData.GetLeaderboardTotalUser(i);
+                        Game.Instance.GameData.SetLeaderboardTotalUser(i, userCount + addedUsers);
                     }
 
                     int dropRank;

@@ -155,8 +155,8 @@ namespace Digger
         {
             // The day number counts whole days from a fixed local date, so it moves at midnight.
             TimeSpan ts = DateTime.Now.Subtract(DateTime.Parse("2015-1-1"));
-            Int32 total = (Int32)Math.Floor(ts.TotalDays);
-            MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardLastDay(total);
+            Int32 today = (Int32)Math.Floor(ts.TotalDays);
+            MonoSingleton<Game>.Instance.GameData.ChangeDailyRewardLastDay(today);
 
             int index = MonoSingleton<Game>.Instance.GameData.GetDailyRewardDayIndex();
             index += 1;

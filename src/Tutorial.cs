@@ -211,7 +211,7 @@ namespace Digger
         {
             // The listener moves the tutorial to addGear on the next gear add, and addGear clears
             // it again so that it fires only once.
-            _digger.SetAddGearListener(new Action(OnAddGear));
+            _digger.SetAddGearListener(OnAddGear);
             _levelupTutorial.SetActive(true);
         }
 

@@ -307,10 +307,10 @@ namespace Digger
             for (int i = 0; i < _strategies.Count; ++i)
             {
                 UndergroundGenerateStrategy strategy = _strategies[i];
-                UndergroundGenerateStrategy.ApplyResult temp = strategy.Apply(position);
-                if (temp.apply)
+                UndergroundGenerateStrategy.ApplyResult strategyResult = strategy.Apply(position);
+                if (strategyResult.apply)
                 {
-                    result = temp;
+                    result = strategyResult;
                 }
             }
 
